@@ -170,20 +170,23 @@ namespace XPComponent.DDSDK1Manager.SDKDDProcessingSubs
 		internal ArrayList GetJobListSummary()
 		{
 			ArrayList returnValue = new ArrayList();
-			if (_activeJob != null)
+			lock (_asyncJobQueue.SyncRoot)
 			{
-				returnValue.Add("active job: " + _activeJob);
-			}
-			foreach (clsAsyncJob job in _asyncJobQueue.ToArray())
-			{
-				returnValue.Add("queued    : " + job);
-			}
-
-			if (_asyncJobQueuePrio2 != null)
-			{
-				foreach (clsAsyncJob job in _asyncJobQueuePrio2.ToArray())
+				if (_activeJob != null)
 				{
-					returnValue.Add("queued low: " + job);
+					returnValue.Add("active job: " + _activeJob);
+				}
+				foreach (clsAsyncJob job in _asyncJobQueue.ToArray())
+				{
+					returnValue.Add("queued    : " + job);
+				}
+
+				if (_asyncJobQueuePrio2 != null)
+				{
+					foreach (clsAsyncJob job in _asyncJobQueuePrio2.ToArray())
+					{
+						returnValue.Add("queued low: " + job);
+					}
 				}
 			}
 			return returnValue;
@@ -192,24 +195,26 @@ namespace XPComponent.DDSDK1Manager.SDKDDProcessingSubs
 		private void NextJob()
 		{
 			// Normal-priority jobs are always drained before any prio2 job is taken.
-			_activeJob = Dequeue();
-			if (_activeJob == null)
+			// The active job is replaced under the lock, so a concurrent Enqueue either queues
+			// its job before Dequeue looks or sees the new active job.
+			lock (_asyncJobQueue.SyncRoot)
 			{
-				lock (_asyncJobQueue.SyncRoot)
+				_activeJob = Dequeue();
+				if (_activeJob == null)
 				{
 					if (_asyncJobQueuePrio2!=null && _asyncJobQueuePrio2.Count > 0)
 					{
 						_activeJob = (clsAsyncJob)_asyncJobQueuePrio2.Dequeue();
 					}
 				}
-			}
 
-			if (_activeJob != null)
-			{
-				// The modification count is captured per job, so that after the job
-				// WaitForLateComingReenter waits only if this job caused modifications.
-				_MethodChangeCounterAtJobStart = _MethodStatus.NumModifications;
-				((clsInvokeManager)_JobManager).QueueJob(_activeJob);
+				if (_activeJob != null)
+				{
+					// The modification count is captured per job, so that after the job
+					// WaitForLateComingReenter waits only if this job caused modifications.
+					_MethodChangeCounterAtJobStart = _MethodStatus.NumModifications;
+					((clsInvokeManager)_JobManager).QueueJob(_activeJob);
+				}
 			}
 		}
 
@@ -222,7 +227,7 @@ namespace XPComponent.DDSDK1Manager.SDKDDProcessingSubs
 		private clsAsyncJob Dequeue()
 		{
 			clsAsyncJob returnValue = null;
-			// This is called outside the lock so that the sleep does not block Enqueue. A late
+			// The wait releases the lock while it waits, so it does not block Enqueue. A late
 			// re-entry can then still be queued while the wait runs.
 			WaitForLateComingReenter();
 			lock (_asyncJobQueue.SyncRoot)
@@ -282,13 +287,14 @@ namespace XPComponent.DDSDK1Manager.SDKDDProcessingSubs
 		/// </summary>
 		private void WaitForLateComingReenter()
 		{
-			// Example: with the snapshot at 3 and NumModifications at 4, it sleeps in 10 ms steps.
+			// Example: with the snapshot at 3 and NumModifications at 4, it waits in 10 ms steps
+			// and releases the lock during each step.
 			// It stops once at least 2 jobs are queued, or after 50 steps, which is about 500 ms.
 			// Without any modification it does not wait at all.
 			bool waitForNextJob = _MethodChangeCounterAtJobStart < _MethodStatus.NumModifications;
 			for (int numWaits = 0; waitForNextJob && _asyncJobQueue.Count < 2 && numWaits < 50; numWaits++)
 			{
-				System.Threading.Thread.Sleep(10);
+				System.Threading.Monitor.Wait(_asyncJobQueue.SyncRoot, 10);
 			}
 		}
 	}

@@ -51,7 +51,7 @@ namespace XPComponent.DDSDK1Manager.SDKDDProcessingSubs
 		internal void Add(SDKTYPELIBLib.ISDKDDObjectID MenuId, SDKTYPELIBLib.ISDKDDObjectID ElementId, DDObjectState value)
 		{
 			string menuKey = createKey(MenuId, ElementId);
-			lock (_hash)
+			lock (_hash.SyncRoot)
 			{
 				// Hashtable.Add throws if the key already exists, for example after the indexer
 				// has created the entry on its own. The setter replaces the entry instead.

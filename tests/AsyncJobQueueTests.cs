@@ -3,6 +3,8 @@ namespace XPComponent.DDSDK1Manager.SDKDDProcessingSubs.Tests
 	using System;
 	using System.Collections.Concurrent;
 	using System.Diagnostics;
+	using System.Threading;
+	using System.Threading.Tasks;
 	using CodeWrights.JobManager;
 	using CodeWrights.Tracer;
 	using SDKTYPELIBLib;
@@ -17,6 +19,8 @@ namespace XPComponent.DDSDK1Manager.SDKDDProcessingSubs.Tests
 
 		public AsyncJobQueueTests()
 		{
+			// enough pool threads that a job's start is not held up while test threads block
+			ThreadPool.SetMinThreads(8, 8);
 			DDObjectStateHashtable table = new DDObjectStateHashtable();
 			table.Initialize(new clsInvokeManager(), new CWTracer());
 			table.Initialize2(_methodStatus);
@@ -162,6 +166,18 @@ namespace XPComponent.DDSDK1Manager.SDKDDProcessingSubs.Tests
 			Enqueue(true, 5);
 			_methodStatus.Modified = true;
 			Assert.True(TimeNextStart(ref active, 4) < waitAfterModification / 2);
+
+			// the wait after a dropped pair lets a late re-entry be queued meanwhile
+			active.Status = enumSDKAsyncStatus.AsyncStatus_Finished;
+			active = Started(5);
+			Enqueue(false, 6);
+			SDKAsyncStatus droppedEnter = Enqueue(true, 6);
+			_methodStatus.Modified = true;
+			Task.Run(() => active.Status = enumSDKAsyncStatus.AsyncStatus_Finished);
+			Assert.True(SpinWait.SpinUntil(() => droppedEnter.Status == enumSDKAsyncStatus.AsyncStatus_Stopped, 5000));
+			Enqueue(true, 7);
+			Assert.Equal(2, _queue.Count);
+			Started(7);
 		}
 
 		[Fact]

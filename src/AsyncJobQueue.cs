@@ -5,10 +5,10 @@ namespace XPComponent.DDSDK1Manager.SDKDDProcessingSubs
 	using CodeWrights.Tracer;
 	using CodeWrights.JobManager;
 
-	#region class AsyncManager
+	#region class AsyncJobQueue
 
 	/// <summary>
-	/// clsAsyncManager.
+	/// AsyncJobQueue.
 	/// 
 	/// Class is responsible for inboking object method using clsInvokeManager class
 	/// functionality.
